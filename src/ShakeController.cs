@@ -10,20 +10,22 @@ public class ShakeController : MonoBehaviour
     private AnimationCurve curve;
 
     private Coroutine currentShake;
+    private Vector3 restPosition;
 
     public void Shake()
     {
-        // A new shake cancels the old one, but the old one's final reset is skipped, so the new
-        // start point is the current shaken offset.
+        // A new shake cancels the old one and starts again from the position before any shake.
         if (currentShake != null)
             StopCoroutine(currentShake);
+        else
+            restPosition = transform.localPosition;
 
         currentShake = StartCoroutine(Shaking());
     }
 
     private IEnumerator Shaking()
     {
-        Vector3 startPosition = transform.localPosition;
+        Vector3 startPosition = restPosition;
         float elapsedTime = 0f;
 
         while (elapsedTime < duration)
