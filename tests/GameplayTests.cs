@@ -232,6 +232,7 @@ public class GameplayTests : EngineTest
         Vector3 rest = new Vector3(1f, 2f, -10f);
         camera.localPosition = rest;
         ShakeController shake = level.camera.GetComponent<ShakeController>();
+        Level.SetSerialized(shake, "curve", new AnimationCurve(new Keyframe(0f, 0.5f)));
 
         shake.Shake();
         Run(0.1f);
@@ -319,6 +320,7 @@ public class GameplayTests : EngineTest
         tornado.AddComponent<TornadoController>().spinDuration = 1f;
         tornado.SetActive(true);
         Rigidbody2D body = level.ball.rigidBody2D;
+        float angle = Angle(body.linearVelocity);
 
         EngineLoop.Collide(level.ball.gameObject, tornado, Vector2.zero);
         Assert.False(body.simulated);
@@ -329,6 +331,7 @@ public class GameplayTests : EngineTest
         Run(0.6f);
         Assert.True(body.simulated);
         Assert.Equal(level.ball.CurrentSpeed, body.linearVelocity.magnitude, 3);
+        Assert.True(Mathf.Abs(Angle(body.linearVelocity) - angle) > 0.01f);
     }
 
     [Fact]

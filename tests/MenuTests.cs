@@ -88,6 +88,7 @@ public class MenuTests : EngineTest
         worlds.worldButtons = buttons;
         menu.SetActive(true);
         Run(0.1f);
+        Assert.True(PlayerPrefs.HasKey("MaxUnlockedWorld"));
         Assert.Equal(new[] { true, false, false }, buttons.Select(b => b.interactable));
 
         PlayerPrefs.SetInt("MaxUnlockedWorld", 2);
