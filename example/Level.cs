@@ -17,6 +17,8 @@ public class Level
     public List<GameObject> bricks = new List<GameObject>();
     public GameManager gameManager;
 
+    public int BricksLeft => bricks.FindAll(b => b != null).Count;
+
     /// <summary>
     /// An inactive object: the caller adds its components, fills their fields, then activates it.
     /// </summary>
@@ -133,6 +135,4 @@ public class Level
         panel.SetActive(false);
         return panel;
     }
-
-    public int BricksLeft => bricks.FindAll(b => b != null).Count;
 }

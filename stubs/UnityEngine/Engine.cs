@@ -189,7 +189,7 @@ namespace UnityEngine
         private static bool Simulated(GameObject go)
         {
             Rigidbody2D body = go.GetComponent<Rigidbody2D>();
-            return go.activeInHierarchy && (body == null || body.simulated);
+            return go != null && go.activeInHierarchy && (body == null || body.simulated);
         }
     }
 

@@ -250,7 +250,7 @@ namespace UnityEngine
         public Quaternion rotation = Quaternion.identity;
         public Vector3 localScale = new Vector3(1f, 1f, 1f);
 
-        public Transform parent { get; private set; }
+        internal Transform parent { get; private set; }
 
         // A child's position follows its parent's.
         public Vector3 position
