@@ -188,8 +188,13 @@ namespace UnityEngine
 
         private static bool Simulated(GameObject go)
         {
+            if (go == null || !go.activeInHierarchy)
+            {
+                return false;
+            }
+
             Rigidbody2D body = go.GetComponent<Rigidbody2D>();
-            return go != null && go.activeInHierarchy && (body == null || body.simulated);
+            return body == null || body.simulated;
         }
     }
 
