@@ -7,6 +7,9 @@ public class TornadoController : MonoBehaviour
     public int spins = 2;
     public float spinDuration = 2f;
 
+    private Rigidbody2D spinningBody;
+    private bool spinningBodySimulated;
+
     void OnCollisionEnter2D(Collision2D col)
     {
         if (col.gameObject.CompareTag("Ball"))
@@ -14,9 +17,10 @@ public class TornadoController : MonoBehaviour
             BallController ball = col.gameObject.GetComponent<BallController>();
             if (ball != null)
             {
-                // A new hit cancels any spin in progress, including its restore of physics on an
-                // earlier ball.
+                // A new hit cancels any spin in progress and gives an earlier ball its physics back.
                 StopAllCoroutines(); // prevent overlap
+                if (spinningBody != null)
+                    spinningBody.simulated = spinningBodySimulated;
                 StartCoroutine(SpinBall(ball));
             }
         }
@@ -33,6 +37,8 @@ public class TornadoController : MonoBehaviour
 
         Rigidbody2D rb = ball.rigidBody2D;
         bool prevSimulated = rb.simulated;
+        spinningBody = rb;
+        spinningBodySimulated = prevSimulated;
         // With simulation off the ball is moved only by position and cannot collide during the
         // spin.
         rb.simulated = false; // 🔑 Disable physics controller
@@ -52,6 +58,7 @@ public class TornadoController : MonoBehaviour
         }
 
         rb.simulated = prevSimulated;
+        spinningBody = null;
         Vector2 dir = GenerateRandomDirection();
         // Leaves in a random direction at the ball's current speed.
         rb.linearVelocity = dir.normalized * ball.CurrentSpeed;

@@ -332,6 +332,14 @@ public class GameplayTests : EngineTest
         Assert.True(body.simulated);
         Assert.Equal(level.ball.CurrentSpeed, body.linearVelocity.magnitude, 3);
         Assert.True(Mathf.Abs(Angle(body.linearVelocity) - angle) > 0.01f);
+
+        // A second ball's hit during a spin gives the first ball its physics back.
+        EngineLoop.Collide(level.ball.gameObject, tornado, Vector2.zero);
+        GameObject second = Level.Make("Ball 2", "Ball", 3f, 0f);
+        second.AddComponent<BallController>().rigidBody2D = second.AddComponent<Rigidbody2D>();
+        second.SetActive(true);
+        EngineLoop.Collide(second, tornado, Vector2.zero);
+        Assert.True(body.simulated);
     }
 
     [Fact]
