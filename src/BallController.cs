@@ -373,13 +373,13 @@ public class BallController : MonoBehaviour
         {
             elapsed += Time.deltaTime;
 
-            float alpha = elapsed / ghostFadeDuration;
+            float progress = elapsed / ghostFadeDuration;
 
             sr.color = new Color(
                 startColor.r,
                 startColor.g,
                 startColor.b,
-                Mathf.Lerp(ghostStartingAlpha, 0f, alpha)
+                Mathf.Lerp(ghostStartingAlpha, 0f, progress)
             );
 
             yield return null;
@@ -507,12 +507,12 @@ public class BallController : MonoBehaviour
 
         ContactPoint2D contact = collision.GetContact(0);
 
-        float bottomSize = collision.collider.bounds.size.x;
+        float paddleWidth = collision.collider.bounds.size.x;
         // hitX is the contact offset from the paddle centre as a fraction of its half-width,
         // clamped to -1..1; it assumes the paddle's transform sits at its collider's horizontal
         // centre.
         float hitX = Mathf.Clamp(
-            (contact.point.x - collision.transform.position.x) / (bottomSize / 2f),
+            (contact.point.x - collision.transform.position.x) / (paddleWidth / 2f),
             -1f,
             1f
         );
