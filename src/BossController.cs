@@ -181,9 +181,7 @@ public class BossController : MonoBehaviour
                 // Sways between baseX minus moveRange and baseX plus moveRange; a moveSpeed of 2
                 // gives a period of pi seconds.
                 float offset = Mathf.Sin(phaseTimer * moveSpeed) * moveRange;
-                float yPos = phase.fixedY;
-                Vector3 horizontalPos = new Vector3(baseX + offset, yPos, transform.position.z);
-                transform.position = horizontalPos;
+                transform.position = new Vector3(baseX + offset, phase.fixedY, transform.position.z);
                 break;
         }
     }

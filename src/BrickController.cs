@@ -110,15 +110,13 @@ public class BrickController : MonoBehaviour
 
     private Sprite[] GetCorrectSpriteSet()
     {
-        bool tiny = isTinyMode;
-
         switch (brickColor)
         {
-            case "Light": return tiny ? lightMiniSprites : lightSprites;
-            case "Green": return tiny ? greenMiniSprites : greenSprites;
-            case "Dark":  return tiny ? darkMiniSprites  : darkSprites;
+            case "Light": return isTinyMode ? lightMiniSprites : lightSprites;
+            case "Green": return isTinyMode ? greenMiniSprites : greenSprites;
+            case "Dark":  return isTinyMode ? darkMiniSprites  : darkSprites;
             // An unknown colour falls back to the Light sprites.
-            default:      return tiny ? lightMiniSprites : lightSprites;
+            default:      return isTinyMode ? lightMiniSprites : lightSprites;
         }
     }
 }
