@@ -32,8 +32,6 @@ public class ScrollingBG : MonoBehaviour
         runtimeMaterial = bgRenderer.material;
 
         SceneManager.sceneLoaded += OnSceneLoaded;
-
-        runtimeMaterial = bgRenderer.material;
     }
 
     private void Update()
