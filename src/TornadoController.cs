@@ -20,7 +20,10 @@ public class TornadoController : MonoBehaviour
                 // A new hit cancels any spin in progress and gives an earlier ball its physics back.
                 StopAllCoroutines(); // prevent overlap
                 if (spinningBody != null)
+                {
                     spinningBody.simulated = spinningBodySimulated;
+                    spinningBody = null;
+                }
                 StartCoroutine(SpinBall(ball));
             }
         }
